@@ -61,8 +61,7 @@ namespace UnityEngine
         {
             if (!obj) return;
             obj.m_Destroyed = true;
-            GameObject go = obj as GameObject;
-            if (go == null) return;
+            if (!(obj is GameObject go)) return;
             foreach (Component component in go.m_Components) component.m_Destroyed = true;
             GameObject.s_Scene.Remove(go);
             foreach (GameObject child in GameObject.s_Scene.ToArray())
