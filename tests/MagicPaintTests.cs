@@ -288,22 +288,23 @@ public class MagicPaintTests : IDisposable
     [Fact]
     public void ScatterPro_RotatedScaledStampsFromOneOrSeveralTexturesInOneColourOrFromAList()
     {
+        // Unrotated and unscaled, a stamp from the several small textures covers at most 2x2.
         Texture2D square = Filled(6, 6, White);
-        Texture2D[] squares = { square, Filled(4, 8, White) };
-        Color32[] list = { Green, Blue };
-        foreach (var (use, colours) in new (Action, Color32[])[]
+        Texture2D[] smalls = { Filled(3, 3, White), Filled(2, 4, White) };
+        Color32[] list = { Green, Red };
+        foreach (var (use, colours, most) in new (Action, Color32[], int)[]
         {
-            (() => m_Paint.UseScatterPro(square, Blue, 1, 1), new[] { Blue }),
-            (() => m_Paint.UseScatterPro(square, list, 1, 1), list),
-            (() => m_Paint.UseScatterPro(squares, Blue, 1, 1), new[] { Blue }),
-            (() => m_Paint.UseScatterPro(squares, list, 1, 1), list),
+            (() => m_Paint.UseScatterPro(square, Blue, 1, 1), new[] { Blue }, 81),
+            (() => m_Paint.UseScatterPro(square, list, 1, 1), list, 81),
+            (() => m_Paint.UseScatterPro(smalls, Blue, 0, 0), new[] { Blue }, 4),
+            (() => m_Paint.UseScatterPro(smalls, list, 0, 0), list, 4),
         })
         {
             m_Paint.Clear();
             use();
             Frames(8);
             Stroke((32, 32));
-            Assert.NotEmpty(Painted());
+            Assert.InRange(Painted().Count, 1, most);
             Assert.All(Painted(), p =>
             {
                 Assert.InRange(p.x, 32 - 26, 32 + 26);
@@ -432,6 +433,9 @@ public class MagicPaintTests : IDisposable
         Assert.Equal(outside, At(5, 40));
         Assert.Equal(Blue, At(32, 32));
         Assert.Equal(Blue, At(16, 16));
+        m_Paint.Clear();
+        Assert.Equal(new Color32(255, 0, 0, 0), At(5, 32));
+        Assert.Equal(White, At(32, 32));
     }
 
     [Fact]
