@@ -331,7 +331,10 @@ public class MagicPaint : MonoBehaviour
             if (m_Touch.phase == TouchPhase.Began)
             {
                 if (!Physics.Raycast(Camera.main.ScreenPointToRay(m_Touch.position), out m_Hit, Mathf.Infinity))
+                {
+                    m_HitOutside = true;
                     return;
+                }
                 if (m_Hit.transform != transform)
                 {
                     m_HitOutside = true;
@@ -341,6 +344,7 @@ public class MagicPaint : MonoBehaviour
                 m_UVPos.x *= m_PaintTexWidth;
                 m_UVPos.y *= m_PaintTexHeight;
                 m_LastUVPos = m_UVPos;
+                m_HitOutside = false;
                 switch (_DrawMode)
                 {
                     case DrawMode.Pencil:
@@ -1437,8 +1441,7 @@ public class MagicPaint : MonoBehaviour
                     m_PaintPixels[px + 3] = 0;
                 }
             }
-            // Uploads the buffer after each row because the last sweep reads neighbours from
-            // _PaintTexture via GetPixel, not from m_PaintPixels.
+            // Uploads the buffer after each row, so the texture shows the sweeps so far.
             _PaintTexture.LoadRawTextureData(m_PaintPixels);
             _PaintTexture.Apply(false);
         }
@@ -1451,20 +1454,16 @@ public class MagicPaint : MonoBehaviour
                 Color temp = tex.GetPixel(j, i);
                 if (temp.a.Equals(0))
                 {
-                    // Reads the right and upper neighbours from the texture copy uploaded at the
-                    // end of the previous sweep. This pass's own changes are not seen until the
-                    // next upload.
-                    Color temp2 = _PaintTexture.GetPixel(j + 1, i);
-                    if (!temp2.a.Equals(0))
-                    {
-                        temp2 = _PaintTexture.GetPixel(j, i+1);
-                        if(!temp2.a.Equals(0))
-                        continue;
-                    }
+                    // Reads the right and upper neighbours from the buffer, so this pass's own
+                    // changes carry on leftwards as the other passes' do.
+                    if (!GetAlpha(j + 1, i).Equals(0))
+                        if (!GetAlpha(j, i + 1).Equals(0))
+                            continue;
                     m_PaintPixels[px + 3] = 0;                  
                 }              
             }
         }
+        m_NeedUpdate = true;
     }
 
     //Create the paint material and mesh, set the size.
@@ -1721,6 +1720,7 @@ public class MagicPaint : MonoBehaviour
     //Set the current color with sub colors.
     public void SetColor(Color32 mainColor, Color32[] subColors)
     {
+        if (_DrawMode == DrawMode.Paster) return;
         if (m_ParticlePS) m_ParticlePS.startColor = mainColor;
         _PaintColor = mainColor;
         m_CustomColors = subColors;
@@ -2020,6 +2020,7 @@ public class MagicPaint : MonoBehaviour
         // screen.
         if (!Physics.Raycast(Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(pos)), out m_Hit, Mathf.Infinity))
             return;
+        if (m_Hit.transform != transform) return;
         m_UVPos = m_Hit.textureCoord;
         m_UVPos.x *= m_PaintTexWidth;
         m_UVPos.y *= m_PaintTexHeight;
@@ -2387,6 +2388,17 @@ public class MagicPaint : MonoBehaviour
     {
         // Only input painting stops; Clear, Paster and SetOutAreaFromTex still change the canvas.
         m_IsPause = true;
+        // A release while paused is not read, so the drawing effects stop now; the next stroke
+        // after Resume plays them again.
+        if (m_ParticleGO)
+        {
+            if (m_ParticlePS.isPlaying) m_ParticlePS.Stop();
+            m_ParticlePS.emissionRate = 0;
+        }
+        if (m_AudioSource.isPlaying)
+        {
+            m_AudioSource.Stop();
+        }
     }
 
     //Resume the paint.

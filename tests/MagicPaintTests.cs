@@ -149,6 +149,24 @@ public class MagicPaintTests : IDisposable
     }
 
     [Fact]
+    public void Touch_AStrokeBegunOffTheCanvasIsNotJoinedToTheLast_OneBegunOnItAfterLeavingIs()
+    {
+        Application.platform = RuntimePlatform.Android;
+        Touch(0, TouchPhase.Began, 10, 10);
+        Touch(0, TouchPhase.Ended, 10, 10);
+        Touch(0, TouchPhase.Began, 30, -5);
+        Touch(0, TouchPhase.Moved, 50, 10);
+        Assert.Equal(White, At(30, 10));
+        Assert.Equal(Red, At(50, 10));
+
+        Touch(0, TouchPhase.Moved, 60, -5);
+        Touch(0, TouchPhase.Ended, 60, -5);
+        Touch(0, TouchPhase.Began, 10, 40);
+        Touch(0, TouchPhase.Moved, 40, 40);
+        Assert.Equal(Red, At(25, 40));
+    }
+
+    [Fact]
     public void Touch_OtherFingersPaintNothing()
     {
         Application.platform = RuntimePlatform.Android;
@@ -319,6 +337,7 @@ public class MagicPaintTests : IDisposable
     {
         m_Paint.UsePaster(Filled(3, 3, Green));
         m_Paint.SetColor(Blue);
+        m_Paint.SetColor(Blue, new[] { Blue });
         Assert.Equal(Red, m_Paint.GetColor());
         Stroke((20, 20));
         Assert.Equal(9, Painted().Count);
@@ -335,6 +354,16 @@ public class MagicPaintTests : IDisposable
         Frame.Run();
         Assert.Equal(9, Painted().Count);
         Assert.Equal(Green, At(41, 41));
+
+        // Another collider nearer than the canvas takes the ray: no sticker.
+        GameObject board = new GameObject("Board");
+        board.transform.position = new Vector3(0, 0, -1);
+        board.AddComponent<MeshCollider>().sharedMesh = m_Paint.GetComponent<MeshFilter>().sharedMesh;
+        m_Paint.Clear();
+        PasteAt(10, 10);
+        Frame.Run();
+        Object.DestroyImmediate(board);
+        Assert.Empty(Painted());
     }
 
     // A 2x2 wipe texture, tiled across the canvas: red channel, colour and alpha differ per pixel.
@@ -436,6 +465,26 @@ public class MagicPaintTests : IDisposable
         m_Paint.Clear();
         Assert.Equal(new Color32(255, 0, 0, 0), At(5, 32));
         Assert.Equal(White, At(32, 32));
+    }
+
+    [Fact]
+    public void OutsideArea_ANotchFromTheEdgeIsUnpaintableWhicheverWayItTurns()
+    {
+        // Two channels down from the top edge, at x 20 and 40, that turn right and left at y 30.
+        Texture2D mask = Filled(64, 64, White);
+        mask.SetPixels32(mask.GetPixels32().Select((c, i) =>
+        {
+            int x = i % 64, y = i / 64;
+            bool notch = (x == 20 || x == 40) && y >= 30 || y == 30 && (x > 20 && x < 29 || x > 31 && x < 40);
+            return notch ? new Color32(0, 0, 0, 0) : c;
+        }).ToArray());
+        m_Paint.SetOutAreaFromTex(mask);
+        Frame.Run();
+        for (int x = 21; x < 40; x++)
+            Assert.Equal(x > 28 && x < 32 ? 255 : 0, At(x, 30).a);
+        Stroke((25, 30), (36, 30));
+        Assert.Equal(new Color32(255, 255, 255, 0), At(34, 30));
+        Assert.Equal(Red, At(30, 30));
     }
 
     [Fact]
@@ -605,6 +654,26 @@ public class MagicPaintTests : IDisposable
         m_Paint.UsePencil(Red, 3);
         Stroke((10, 10));
         Assert.Equal(Red, At(10, 10));
+
+        // A release while paused is not read: the effects stop at Pause and stay stopped.
+        GameObject prefab = ParticlePrefab();
+        m_Paint.SetParticle(prefab);
+        ParticleSystem particle = m_Paint.gameObject.GetComponentInChildren<ParticleSystem>();
+        Input.mouseHeld = true;
+        Frame.Run();
+        Assert.True(Audio().isPlaying && particle.isPlaying);
+        m_Paint.Pause();
+        Input.mouseHeld = false;
+        Frame.Run();
+        m_Paint.Resume();
+        Frame.Run();
+        Assert.False(Audio().isPlaying || particle.isPlaying);
+        Input.mouseHeld = true;
+        Frame.Run();
+        Assert.True(Audio().isPlaying && particle.isPlaying);
+        Input.mouseHeld = false;
+        Frame.Run();
+        Object.DestroyImmediate(prefab);
     }
 
     [Fact]
