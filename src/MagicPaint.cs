@@ -604,9 +604,7 @@ public class MagicPaint : MonoBehaviour
         {
             if (Time.time - m_LastDrawTime < 0.15f) return;
         }
-        // The new PixelsData is overwritten in both branches below; it only gives `final` a
-        // definite value.
-        PixelsData final = new PixelsData();
+        PixelsData final;
         if (m_NeedMultBrushes)
         {
             // A random brush from the multi-brush set. Rotation and scale always produce new
@@ -633,8 +631,6 @@ public class MagicPaint : MonoBehaviour
         int py_;
         int minIndex, maxIndex;
         int ii = 0;
-        // Stays 1 in this mode, so ScatterPro does not darken stamps the way Scatter does.
-        float alphaMultiply = 1f;
         if (m_NeedCustomColors)
         {
             ApplyColor(final, m_CustomColors[Random.Range(0, m_CustomColors.Length)]);
@@ -662,9 +658,9 @@ public class MagicPaint : MonoBehaviour
                         //Get pixel color
                         if (final.Pixels[ii + 3] > 0 && m_PaintPixels[startIndex + 3] > 0)
                         {
-                            m_PaintPixels[startIndex] = (byte)Mathf.Lerp(m_PaintPixels[startIndex], final.Pixels[ii] * alphaMultiply, final.Pixels[ii + 3] * m_AlphaStrength);
-                            m_PaintPixels[startIndex + 1] = (byte)Mathf.Lerp(m_PaintPixels[startIndex + 1], final.Pixels[ii + 1] * alphaMultiply, final.Pixels[ii + 3] * m_AlphaStrength);
-                            m_PaintPixels[startIndex + 2] = (byte)Mathf.Lerp(m_PaintPixels[startIndex + 2], final.Pixels[ii + 2] * alphaMultiply, final.Pixels[ii + 3] * m_AlphaStrength);
+                            m_PaintPixels[startIndex] = (byte)Mathf.Lerp(m_PaintPixels[startIndex], final.Pixels[ii], final.Pixels[ii + 3] * m_AlphaStrength);
+                            m_PaintPixels[startIndex + 1] = (byte)Mathf.Lerp(m_PaintPixels[startIndex + 1], final.Pixels[ii + 1], final.Pixels[ii + 3] * m_AlphaStrength);
+                            m_PaintPixels[startIndex + 2] = (byte)Mathf.Lerp(m_PaintPixels[startIndex + 2], final.Pixels[ii + 2], final.Pixels[ii + 3] * m_AlphaStrength);
                         }
                     }
                     startIndex += 4;
