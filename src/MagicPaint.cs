@@ -447,9 +447,9 @@ public class MagicPaint : MonoBehaviour
         m_RainbowColor.b = (byte)Mathf.Clamp(m_RainbowColor.b + 5 * Random.Range(-1, 2), 50, 254);
         // SetColor also recolours the brush and the particle start colour, but _PaintColor is
         // restored so the rainbow walk never changes the user's chosen colour.
-        Color32 LastColor = _PaintColor;
+        Color32 lastColor = _PaintColor;
         SetColor(m_RainbowColor);
-        _PaintColor = LastColor;
+        _PaintColor = lastColor;
         int startX = px - m_BrushWidthHalf;
         int startY = py - m_BrushHeightHalf;
         int startIndex = (m_PaintTexWidth * startY + startX) * 4;
