@@ -1437,9 +1437,6 @@ public class MagicPaint : MonoBehaviour
                     m_PaintPixels[px + 3] = 0;
                 }
             }
-            // Uploads the buffer after each row, so the texture shows the sweeps so far.
-            _PaintTexture.LoadRawTextureData(m_PaintPixels);
-            _PaintTexture.Apply(false);
         }
         //Between.
         for (int i = m_PaintTexHeight - 2; i >= 1; i--)
@@ -1460,6 +1457,8 @@ public class MagicPaint : MonoBehaviour
             }
         }
         m_NeedUpdate = true;
+        // Uploads once, when all four sweeps are done, so the mask shows in the same frame.
+        UpdateTexture();
     }
 
     //Create the paint material and mesh, set the size.
